@@ -13,6 +13,7 @@ internal static class Logger
     public const int levelWarning = 2;
     public const int levelInfo = 3;
     public const int levelDebug = 4;
+    public static class Level { public const int Quiet = levelError, Normal = levelWarning, Verbose = levelDebug; }
 
     /// <summary>
     /// Default before Main sets its own level: only errors are printed.
