@@ -147,4 +147,21 @@ public class TiacliExchangeTests
         Assert.Contains("Compile block Motor (SCL42)", compiled);
         Assert.Contains("Compile block Main (LAD7)", compiled);
     }
+
+    [Fact]
+    public void CheckLibraryCopiesMasterCopies()
+    {
+        string folder = Run.NewFolder();
+        string project = TiacliTests.Project(folder, "", "<ProjectLibrary><MasterCopyFolder><MasterCopy Name='Valve'>old</MasterCopy></MasterCopyFolder></ProjectLibrary>");
+        Write(folder, "lib.xml", "<Library><MasterCopyFolder><MasterCopy Name='Valve'>new</MasterCopy>"
+            + "<MasterCopyFolder Name='Sources'><MasterCopy Name='Pump.scl'>pump</MasterCopy></MasterCopyFolder></MasterCopyFolder></Library>");
+        var result = TiacliTests.Tia(folder, "checkLibrary", "-p", project, "-i", "lib.xml");
+        Assert.Equal(0, result.Item1);
+        Assert.Contains("Master copy Pump.scl copied to the project library.", result.Item2);
+        string saved = Read(folder, project);
+        Assert.Contains("<MasterCopy Name=\"Valve\">new</MasterCopy>", saved);
+        Assert.DoesNotContain(">old<", saved);
+        Assert.Contains("<MasterCopyFolder Name=\"Sources\">\n        <MasterCopy Name=\"Pump.scl\">pump</MasterCopy>", saved);
+        Assert.Equal(1, TiacliTests.Tia(folder, "checkLibrary", "-p", project, "-i", "missing.xml").Item1);
+    }
 }

@@ -216,6 +216,17 @@ public class TIACommand
         this.tiaProject.SaveProject();
     }
 
+    public void checkLibrary(String projectPath, String libraryPath)
+    {
+        this.openProject(projectPath);
+
+        GlobalLibrary globalLibrary = this.tiaProject.OpenGlobalLibrary(libraryPath);
+        this.tiaProject.copyFromGlobalLibraryToProject(globalLibrary);
+        globalLibrary.Close();
+
+        this.tiaProject.SaveProject();
+    }
+
     public void test(string projectPath)
     {
 

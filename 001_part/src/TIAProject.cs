@@ -1082,8 +1082,32 @@ public class TIAProject
         return sclBlocks;
     }
 
-    public void copyFromGlobalLibraryToProject()
+    /// <summary>
+    /// Copies every master copy of the global library into the project library, under the same
+    /// folder names; a same-named master copy in the project library is replaced.
+    /// </summary>
+    /// <param name="globalLibrary">Global library to copy from.</param>
+    public void copyFromGlobalLibraryToProject(GlobalLibrary globalLibrary)
     {
+        copyMasterCopyFolder(globalLibrary.MasterCopyFolder, OpenProjectLibrary().MasterCopyFolder);
+    }
+
+    private void copyMasterCopyFolder(MasterCopyFolder source, MasterCopyFolder target)
+    {
+        foreach (MasterCopy masterCopy in source.MasterCopies)
+        {
+            MasterCopy existing = target.MasterCopies.Find(masterCopy.Name);
+            if (existing != null)
+            {
+                existing.Delete();
+            }
+            target.MasterCopies.CreateFrom(masterCopy);
+            Logger.logInfo("Master copy " + masterCopy.Name + " copied to the project library.");
+        }
+        foreach (MasterCopyFolder subfolder in source.Folders)
+        {
+            copyMasterCopyFolder(subfolder, target.Folders.Find(subfolder.Name) ?? target.Folders.Create(subfolder.Name));
+        }
     }
 
     /// <summary>

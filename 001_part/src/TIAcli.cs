@@ -83,8 +83,7 @@ public class TIAcli
 
         TIACommand tiaCommand = new TIACommand();
 
-        // Any exception from a command becomes exit status 1 with its message as the detail;
-        // commands with no branch here (checkLibrary) leave the status untouched.
+        // Any exception from a command becomes exit status 1 with its message as the detail.
         try
         {
             if (command == "listdevices")
@@ -219,6 +218,12 @@ public class TIAcli
                 Logger.logDebug("Renumbering blocks");
                 tiaCommand.renumerateDBs(getAbsolutePath(parsedParams.getParam("--project")),
                     parsedParams.getParam("--station"),
+                    getAbsolutePath(parsedParams.getParam("--input")));
+                TIAStatus.setStatusAndInfo(0, "");
+            }
+            else if (command == "checklibrary")
+            {
+                tiaCommand.checkLibrary(getAbsolutePath(parsedParams.getParam("--project")),
                     getAbsolutePath(parsedParams.getParam("--input")));
                 TIAStatus.setStatusAndInfo(0, "");
             }
