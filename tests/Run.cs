@@ -13,6 +13,7 @@ using Xunit;
 static class Run
 {
     public static readonly string Tiacli = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "tiacli.exe");
+    public static readonly string Ucli = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "uCLI.exe");
 
     public static string NewFolder()
     {

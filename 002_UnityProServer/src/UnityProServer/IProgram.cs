@@ -9,7 +9,7 @@ namespace UnityProServer
     [TypeIdentifier, Guid("13639205-C7A6-11D4-A251-0006290515BB"), ComImport]
     public interface IProgram
     {
-        Tasks Tasks
+        ITasks Tasks
         {
             [DispId(3)]
             [return: MarshalAs(UnmanagedType.Interface)]

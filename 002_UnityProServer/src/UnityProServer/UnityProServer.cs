@@ -107,31 +107,31 @@ namespace UnityProServer {
             set;
         }
         
-        UnityProServer.Variables Variables {
+        UnityProServer.IVariables Variables {
             [System.Runtime.InteropServices.DispIdAttribute(11)]
             [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]
             get;
         }
 
-        UnityProServer.Program Program {
+        UnityProServer.IProgram Program {
             [System.Runtime.InteropServices.DispIdAttribute(12)]
             [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]
             get;
         }
 
-        UnityProServer.Configuration Configuration {
+        UnityProServer.IConfiguration Configuration {
             [System.Runtime.InteropServices.DispIdAttribute(13)]
             [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]
             get;
         }
 
-        UnityProServer.FctModules FctModules {
+        UnityProServer.IFctModules FctModules {
             [System.Runtime.InteropServices.DispIdAttribute(15)]
             [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]
             get;
         }
 
-        UnityProServer.Networks Networks {
+        UnityProServer.INetworks Networks {
             [System.Runtime.InteropServices.DispIdAttribute(16)]
             [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]
             get;
@@ -220,7 +220,7 @@ namespace UnityProServer {
     [TypeIdentifierAttribute()]
     [ComImport()]
     public interface ITask {
-        UnityProServer.Sections Sections {
+        UnityProServer.ISections Sections {
             [System.Runtime.InteropServices.DispIdAttribute(9)]
             [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]
             get;
@@ -238,7 +238,7 @@ namespace UnityProServer {
         /// </summary>
         [System.Runtime.InteropServices.DispIdAttribute(2)]
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]
-        UnityProServer.Task Item([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Struct)] object EnumTaskName, [System.Runtime.InteropServices.InAttribute()] int Id = 0);
+        UnityProServer.ITask Item([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Struct)] object EnumTaskName, [System.Runtime.InteropServices.InAttribute()] int Id = 0);
     }
     
     [System.Runtime.InteropServices.GuidAttribute("06BEE8EF-42B8-11D4-A1E9-000629A2F326")]

@@ -1,0 +1,17 @@
+// Stand-in for System.Runtime.InteropServices.Marshal, of which uCLI calls only ReleaseComObject.
+// There is no COM on these machines: the Unity Pro stand-in's objects are plain .NET objects with
+// no COM reference to release, and Mono's Marshal.ReleaseComObject throws ArgumentException for
+// them. Declared in namespace uCLI, so Process.cs binds to it without a change.
+namespace uCLI
+{
+    static class Marshal
+    {
+        /// <summary>
+        /// Returns the references left on the object, which for a plain .NET object are none.
+        /// </summary>
+        public static int ReleaseComObject(object o)
+        {
+            return 0;
+        }
+    }
+}
