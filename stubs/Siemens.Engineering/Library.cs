@@ -7,7 +7,6 @@
 //     </MasterCopyFolder>
 //   </Library>
 // The project library has the same <MasterCopyFolder> inside the project file's <ProjectLibrary>.
-using System.Linq;
 using System.Xml.Linq;
 
 namespace Siemens.Engineering.Library
