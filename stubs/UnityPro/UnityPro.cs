@@ -43,7 +43,7 @@ namespace UnityProBroker
     class Application : IApplication
     {
         private Project project;
-        private readonly OutputWindow outputWindow = new OutputWindow();
+        private readonly ServerOutput outputWindow = new ServerOutput();
 
         /// <summary>
         /// The file of the PLC that TargetConnectionOpen connected to, or null.
@@ -107,12 +107,12 @@ namespace UnityProBroker
             plc.Save(PlcFile);
         }
 
-        public IOutputWindow OutputWindow
+        public OutputWindow OutputWindow
         {
             get { return outputWindow; }
         }
 
-        internal OutputWindow Output
+        internal ServerOutput Output
         {
             get { return outputWindow; }
         }
@@ -130,7 +130,7 @@ namespace UnityProBroker
         }
     }
 
-    class OutputWindow : IOutputWindow
+    class ServerOutput : UnityProServer.OutputWindow
     {
         private readonly Dictionary<string, List<string>> tabs = new Dictionary<string, List<string>>();
 

@@ -43,7 +43,7 @@ namespace UnityProServer
         }
         [DispId(19)]
         void TargetSendCommand([In] epsrPlcCommand newPlcCommand, [In, MarshalAs(UnmanagedType.Interface)] IProject pProject);
-        IOutputWindow OutputWindow
+        OutputWindow OutputWindow
         {
             [DispId(43)]
             [return: MarshalAs(UnmanagedType.Interface)]

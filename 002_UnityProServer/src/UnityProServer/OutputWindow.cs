@@ -7,7 +7,7 @@ namespace UnityProServer
     /// The server's output window. GetContentsAsString gives the lines of one tab, such as BUILD,
     /// ANALYZE or SOURCE, or null when the tab is empty.
     /// </summary>
-    public interface IOutputWindow
+    public interface OutputWindow
     {
         string[] GetContentsAsString([In, MarshalAs(UnmanagedType.BStr)] string tab);
     }
