@@ -292,9 +292,7 @@ namespace Siemens.Engineering
                 case "HmiTarget": return new Hmi.HmiTarget(element);
                 case "InternalDeviceItem": return new InternalDeviceItem(element);
                 case "NonProgrammableTarget": return new NonProgrammableTarget(element);
-                case "Node": return new Node(element);
                 case "Subnet": return new Subnet(element);
-                case "Mastersystem": return new Mastersystem(element);
                 case "Address": return new AddressObject(element);
                 case "Block": return new SW.Block(element);
                 case "Source": return new SW.ExternalSource(element);

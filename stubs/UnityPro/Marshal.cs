@@ -7,11 +7,10 @@ namespace uCLI
     static class Marshal
     {
         /// <summary>
-        /// Returns the references left on the object, which for a plain .NET object are none.
+        /// Nothing to release: uCLI ignores the reference count that the real call returns.
         /// </summary>
-        public static int ReleaseComObject(object o)
+        public static void ReleaseComObject(object o)
         {
-            return 0;
         }
     }
 }

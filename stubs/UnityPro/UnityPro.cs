@@ -43,7 +43,7 @@ namespace UnityProBroker
     class Application : IApplication
     {
         private Project project;
-        private readonly ServerOutput outputWindow = new ServerOutput();
+        internal readonly ServerOutput Output = new ServerOutput();
 
         /// <summary>
         /// The file of the PLC that TargetConnectionOpen connected to, or null.
@@ -109,12 +109,7 @@ namespace UnityProBroker
 
         public OutputWindow OutputWindow
         {
-            get { return outputWindow; }
-        }
-
-        internal ServerOutput Output
-        {
-            get { return outputWindow; }
+            get { return Output; }
         }
 
         /// <summary>
