@@ -39,7 +39,7 @@ public class TiacliExchangeTests
         string source = TiacliTests.Project(folder, TiacliTests.Blocks);
         TiacliTests.Tia(folder, "exportBlocks", "-p", source, "-s", "PLC_1", "-o", folder, "-f", "Motor");
         string target = TiacliTests.Project(folder, "<Blocks/>", "", "target.xml");
-        Assert.Equal(0, TiacliTests.Tia(folder, "importBlocks", "-p", target, "-s", "PLC_1", "-i", folder, "-f", "Motor.xml").Item1);
+        Assert.Equal(0, TiacliTests.Tia(folder, "importBlocks", "-p", target, "-s", "PLC_1", "-i", folder, "-f", "Motor.xml|M*.xml").Item1);
         File.WriteAllText(Path.Combine(folder, "Motor.xml"), Read(folder, "Motor.xml").Replace("<Number>2</Number>", "<Number>5</Number>"));
         Assert.Equal(1, TiacliTests.Tia(folder, "importBlocks", "-p", source, "-s", "PLC_1", "-i", folder, "-f", "Motor.xml").Item1);
         Assert.Equal(0, TiacliTests.Tia(folder, "importBlocks", "-p", source, "-s", "PLC_1", "-i", folder, "-f", "Motor.xml", "--overwrite").Item1);
@@ -146,6 +146,7 @@ public class TiacliExchangeTests
         string compiled = TiacliTests.Tia(folder, "compileSoftware", "-p", project, "-s", "PLC_1", "-f", "M*").Item2;
         Assert.Contains("Compile block Motor (SCL42)", compiled);
         Assert.Contains("Compile block Main (LAD7)", compiled);
+        Assert.Equal(1, TiacliTests.Tia(folder, "renumberDBs", "-p", project, "-s", "PLC_1", "-i", "missing.txt").Item1);
     }
 
     [Fact]

@@ -45,6 +45,9 @@ public class TiacliTests
         Assert.Equal(0, result.Item1);
         Assert.Contains("Command: listTags", result.Item2);
         Assert.Contains("-s, --station       station name", result.Item2);
+        var missing = Tia(Run.NewFolder(), "listTags", "-p", "p.xml");
+        Assert.Equal(1, missing.Item1);
+        Assert.Contains("Command: listTags", missing.Item2);
     }
 
     [Fact]
@@ -57,6 +60,9 @@ public class TiacliTests
         Assert.Contains("+Device Station_1 [S7-1500 station/]\n|-DeviceItem: PLC_1 [CPU 1516/]\n|---DeviceItem: PN_1 [PROFINET/]\n|-----DeviceItem: Port_1 [Port/]", result.Item2);
         Assert.Contains("Devices in the folder: Line 1", result.Item2);
         Assert.Contains("+Device HMI_1 [TP700/]\n|--DeviceItem: HMI_RT_1 [RT/]", result.Item2);
+        var missing = Tia(folder, "listDevices", "-p", "missing.xml");
+        Assert.Equal(1, missing.Item1);
+        Assert.DoesNotContain("Unhandled", missing.Item2);
     }
 
     [Fact]

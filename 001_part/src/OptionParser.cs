@@ -172,14 +172,17 @@ class OptionParser
             if (args[i].StartsWith("-"))
             {
                 String paramOption = this.parameterExists(args[i]);
-                if ("" != paramOption)
+                if (this.paramSet(paramOption))
+                {
+                    Logger.logError("Option given more than once: " + args[i]);
+                    return false;
+                }
+                else if ("" != paramOption)
                 {
                     // A following token that starts with "-" is treated as the next option, so
                     // values beginning with "-" (negative numbers) cannot be passed.
                     if ((i < (argumentsCount - 1)) && (!args[i + 1].StartsWith("-")))
                     {
-                        // Dictionary.Add throws on a repeated option, e.g. "-p a --project b", and
-                        // the constructor does not catch it.
                         this.paramsParsed.Add(paramOption, args[i + 1]);
                         Logger.logDebug("Added option: " + paramOption.PadRight(20) + args[i + 1]);
                         i = i + 1;

@@ -167,11 +167,10 @@ public class TIACommand
 
         Siemens.Engineering.HW.ControllerTarget controllerTarget = this.tiaProject.GetControllerTarget(deviceName);
 
-        // A missing mapping file returns without throwing, so the command still reports success.
+        // A missing mapping file fails the command.
         if (!File.Exists(inputFile))
         {
-            Logger.logError("File " + inputFile + " does not exist!");
-            return;
+            throw new Exception("File " + inputFile + " does not exist!");
         }
 
         String text = File.ReadAllText(inputFile);
@@ -198,7 +197,7 @@ public class TIACommand
                 }
             }
         }
-
+        File.Delete(tempFile);
 
         // Saved even if some renumberings failed, keeping the ones that succeeded.
         this.tiaProject.SaveProject();

@@ -21,6 +21,12 @@ public class TIAProject
     public static Siemens.Engineering.Project project;
 
     /// <summary>
+    /// The project this instance opened; the destructor closes the shared project only while it is
+    /// this one.
+    /// </summary>
+    private Siemens.Engineering.Project openedProject;
+
+    /// <summary>
     /// ControllerType allows to distinguish between a controller ControllerTarget and an HMI HmiTarget.
     /// </summary>
     public enum ControllerType { PLC, HMI }
@@ -34,8 +40,16 @@ public class TIAProject
         // Instantiate TIA Portal
         TIAProject.tiaPortal = InstantiateTIAP();
 
-        // Open existing project
-		TIAProject.project = OpenProject(projectPath);
+        // Open existing project; a failed open disposes the portal started for it
+        try
+        {
+            TIAProject.project = openedProject = OpenProject(projectPath);
+        }
+        catch
+        {
+            DisposeTIAP();
+            throw;
+        }
     }
 
     /// <summary>
@@ -43,10 +57,13 @@ public class TIAProject
     /// </summary>
     ~TIAProject()
     {
-        // Runs on the finalizer thread at an unspecified time and closes the shared project.
-        // CloseProject throws if the project is null.
+        // Runs on the finalizer thread at an unspecified time. It closes the shared project only if
+        // this instance opened it and it is still open, as CloseProject throws on a null project.
         Logger.logDebug("TIAProject destructor");
-		CloseProject();
+        if (project != null && project == openedProject)
+        {
+            CloseProject();
+        }
 	}
 
     /// <summary>
@@ -665,6 +682,7 @@ public class TIAProject
             throw new ArgumentNullException("project in CloseProject");
         }
         project.Close();
+        project = null;
         Logger.logInfo("Project closed.");
 	}
 
@@ -1275,13 +1293,18 @@ public class TIAProject
 		Logger.logInfo("Source directory: " + path);
 		Logger.logInfo("Import options: " + importOptions.ToString());
         int filesImported = 0;
+        HashSet<string> filesSeen = new HashSet<string>();
 		// Each '|'-separated part is a Directory.GetFiles pattern such as "*.xml". A file matching
-		// two parts is imported twice.
+		// two parts is imported once.
 		foreach (string filefilter in fileFilter.Split('|'))
 		{
 			Logger.logInfo("Filefilter: " + fileFilter);
 			foreach (string file in System.IO.Directory.GetFiles(path, filefilter))
             {
+                if (!filesSeen.Add(file))
+                {
+                    continue;
+                }
 				// Every file goes into the top-level block collection, whatever folder it came
 				// from. An import exception stops the whole loop.
 				programmblockSystemFolder.Blocks.Import(file, importOptions);
@@ -1479,11 +1502,17 @@ public class TIAProject
 
         // Imports tag tables
         int tabelsImported = 0;
+        HashSet<string> filesSeen = new HashSet<string>();
 		foreach (string filefilter in fileFilter.Split('|'))
 		{
 			Logger.logInfo("Filefilter: " + fileFilter);
 			foreach (string file in System.IO.Directory.GetFiles(inputDir, filefilter))
 			{
+                // A file matching two parts of the filter is imported once.
+                if (!filesSeen.Add(file))
+                {
+                    continue;
+                }
                 // Every table is imported into the top-level tag folder.
                 controllerTarget.ControllerTagFolder.TagTables.Import(file, importOptions);
                 Logger.logInfo("Imported tag table " + file);
@@ -1551,22 +1580,28 @@ public class TIAProject
 
         Logger.logDebug("Importing SCL-source...");
 
+        HashSet<string> filesSeen = new HashSet<string>();
         foreach ( string filefilter in fileFilter.Split('|') )
         {
             foreach (string file in System.IO.Directory.GetFiles(inputdir, filefilter))
             {
+                // A file matching two parts of the filter is imported once.
+                if (!filesSeen.Add(file))
+                {
+                    continue;
+                }
                 try
                 {
                     Logger.logDebug("Importing: '" + file);
-                    // The external source is named after the file without its extension.
-                    // ImportSourceControllerTarget keeps the extension in the name.
-                    controllerTarget.ExternalSourceFolder.ExternalSources.CreateFromFile(System.IO.Path.GetFileNameWithoutExtension(file), file);
+                    // The external source is named after the file with its extension, as in
+                    // ImportSourceControllerTarget and the order file.
+                    controllerTarget.ExternalSourceFolder.ExternalSources.CreateFromFile(System.IO.Path.GetFileName(file), file);
 
                     Logger.logDebug("Generating sources: '" + file);
                 }
                 catch (Exception e)
                 {
-                    Logger.logDebug(e.Message);
+                    Logger.logError(e.Message);
                     Logger.logDebug(e.ToString());
                 }
             }
@@ -1584,11 +1619,17 @@ public class TIAProject
 		Logger.logInfo("Source directory: " + inputdir);
 		Logger.logInfo("Overwrite: " + (overwrite ? "yes" : "no"));
 		int filesImported = 0;
+        HashSet<string> filesSeen = new HashSet<string>();
 		foreach (string filefilter in fileFilter.Split('|'))
 		{
 			Logger.logInfo("Filefilter: " + filefilter);
 			foreach (string file in System.IO.Directory.GetFiles(inputdir, filefilter))
 			{
+                // A file matching two parts of the filter is imported once.
+                if (!filesSeen.Add(file))
+                {
+                    continue;
+                }
                 // The lookup uses the file name with its extension, matching the name given at
                 // creation below.
                 var es = controllerTarget.ExternalSourceFolder.ExternalSources.Find(System.IO.Path.GetFileName(file));
@@ -1639,9 +1680,8 @@ public class TIAProject
         // Remove comments
         text = Regex.Replace(text, "//.*$", "", RegexOptions.Multiline);
         // '.' does not cross line ends without Singleline, so only comments that open and close on
-        // the same line are removed. The match is greedy: everything from the first "(*" to the
-        // last "*)" on a line is dropped.
-        text = Regex.Replace(text, @"\(\*.*\*\)", "", RegexOptions.Multiline);
+        // the same line are removed. The match is lazy, so an entry between two comments stays.
+        text = Regex.Replace(text, @"\(\*.*?\*\)", "", RegexOptions.Multiline);
         // Removes every whitespace character, so a file name that contains spaces is looked up
         // without them.
         text = Regex.Replace(text, @"\s*", "", RegexOptions.Multiline);
@@ -1711,14 +1751,15 @@ public class TIAProject
             // Iterate through sources existing in the ControllerTarget
             foreach (ExternalSource source in controllerTarget.ExternalSourceFolder.ExternalSources)
             {
-                // Each filter part is tested on its own, so a source that matches two parts is
-                // generated and compiled twice.
+                // Each filter part is tested on its own; the first part that matches generates the
+                // source, once.
                 foreach (string filefilter in fileFilter.Split('|'))
                 {
                     if ( isMatch(source.Name , filefilter) )
                     {
                         errorCount += GenerateBlocksFromSourceAndCompile(source);
                         processedSourcesCount++;
+                        break;
                     }
                 }
             }

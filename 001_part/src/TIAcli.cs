@@ -53,8 +53,8 @@ public class TIAcli
 
         Logger.setLevel(debugLevel);
 
-        // Help is checked before validity so "-h" works without required options; getCommand() is
-        // null if the command name was unknown, and the chained call then throws.
+        // Help is checked before validity so "-h" works without required options; "-h" is parsed
+        // only after a known command, so getCommand() is set here.
         if (parsedParams.needHelp())
         {
             Console.Write("Command: " + parsedParams.getCommand().getName() + "\n" + parsedParams.getCommand().getDescription() + "\n" + parsedParams.getCommandOptionsHelp(parsedParams.getCommand()) + "\n");
@@ -71,10 +71,9 @@ public class TIAcli
             }
             else
             {
-                // Invalid options for a known command print that command's help but still exit
-                // with 0.
+                // Invalid options for a known command print that command's help and exit with 1.
                 Console.Write("Command: " + parsedParams.getCommand().getName() + "\n" + parsedParams.getCommand().getDescription() + "\n" + parsedParams.getCommandOptionsHelp(parsedParams.getCommand()) + "\n");
-                TIACliStatus.exit(0);
+                TIACliStatus.exit(1);
             }
         }
 
