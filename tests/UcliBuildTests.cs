@@ -33,6 +33,7 @@ public class UcliBuildTests
         Assert.Equal(0, result.Item1);
         Assert.Contains("[Info]: Deleting module: Valve1", result.Item2);
         Assert.Contains("<FctModules />", UcliTests.Read(folder, "app.stu"));
+        Assert.Equal(255, UcliTests.Ucli(folder, "actions = DeleteLogic").Item1);
     }
 
     [Fact]

@@ -51,7 +51,7 @@ public class UcliTests
     {
         string folder = Run.NewFolder();
         Write(folder, "app.stu", App);
-        var result = Ucli(folder, "applicationPath = app.stu", "actions = OpenProject; Save");
+        var result = Ucli(folder, "applicationPath = app.stu", "actions = OpenProject", "actions = Save");
         Assert.Equal(0, result.Item1);
         Assert.Contains("[Info]: End SAVE", result.Item2);
         Assert.Contains("<Application>\n  <Project Name=\"Plant\"", Read(folder, "app.stu").Replace("\r", ""));
@@ -137,7 +137,7 @@ public class UcliTests
         Assert.Equal(new object[] { "OpenProject", "Build", "Save" }, uCLI.ConfigParser.Instance.readActionsFromTxtFile(file).ToArray());
         File.WriteAllText(file, "# comment = no\n\napplicationPath = a.stu = b\nactions = Save");
         Dictionary<string, string> config = uCLI.ConfigParser.Instance.readConfigFromTxtFile(file);
-        Assert.Equal(new[] { "applicationPath", "actions" }, config.Keys);
+        Assert.Equal(new[] { "applicationPath" }, config.Keys);
         Assert.Equal("a.stu", config["applicationPath"]);
         File.WriteAllText(file, "applicationPath = a.stu\napplicationPath = b.stu");
         Assert.Null(uCLI.ConfigParser.Instance.readConfigFromTxtFile(file));

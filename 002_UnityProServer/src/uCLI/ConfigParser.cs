@@ -30,7 +30,8 @@ namespace uCLI
         #region public interface
         /// <summary>
         /// Returns null when the file cannot be read. Duplicate keys throw from Add, which is
-        /// caught here, so one repeated key makes the whole config null.
+        /// caught here, so one repeated key makes the whole config null. Action lines are left to
+        /// readActionsFromTxtFile, so several of them may stand in the file.
         /// </summary>
         public Dictionary<String, String> readConfigFromTxtFile(string inputFile)
         {
@@ -45,7 +46,7 @@ namespace uCLI
                         // Splits on every '=', so only the text up to the second '=' is kept:
                         // "a=b=c" stores "b" under "a".
                         string[] keyValue = line.Split('=');
-                        if (keyValue.Length >= 2)
+                        if (keyValue.Length >= 2 && !keyValue[0].ToLower().Trim().Equals("actions"))
                             config.Add(keyValue[0].Trim(), keyValue[1].Trim());
                     }
                 }

@@ -424,8 +424,8 @@ namespace uCLI
                     project = application[1];
                     if (withExportImport)
                     {
-                        // The GUID makes the temporary file name unique per run; nothing here
-                        // deletes the file.
+                        // The GUID makes the temporary file name unique per run; the file is
+                        // deleted once it is imported.
                         string exportPath = Path.GetTempPath() + "uCLI" + Guid.NewGuid().ToString() + ".xef";
                         project.Export(exportPath, 128);
                         // The project reference is released before ProjectClose, and a fresh
@@ -433,6 +433,7 @@ namespace uCLI
                         Marshal.ReleaseComObject(project);
                         application.ProjectClose();
                         application.ImportProject(exportPath);
+                        File.Delete(exportPath);
                         project = application[1];
                     }
                 }
@@ -486,21 +487,29 @@ namespace uCLI
 
         /// <summary>
         /// Deleting modules while enumerating the live collection depends on the server's
-        /// enumerator tolerating removal. There is no try here, so a COM error propagates to the
-        /// caller instead of returning -1.
+        /// enumerator tolerating removal. Any exception becomes -1.
         /// </summary>
         public int deleteLogic()
         {
             Logger.Instance.logMessage(Logger.INFO, "Deleting functional modules");
-            UnityProServer.IFctModules fctModules = project.FctModules;
-            foreach (UnityProServer.IFctModule module in fctModules)
+            int exitCode = 0;
+            try
             {
-                Logger.Instance.logMessage(Logger.INFO, "Deleting module: " + module.Name);
-                // Objects are detached before Delete is called.
-                module.DetachAllObjects();
-                module.Delete();
+                UnityProServer.IFctModules fctModules = project.FctModules;
+                foreach (UnityProServer.IFctModule module in fctModules)
+                {
+                    Logger.Instance.logMessage(Logger.INFO, "Deleting module: " + module.Name);
+                    // Objects are detached before Delete is called.
+                    module.DetachAllObjects();
+                    module.Delete();
+                }
             }
-            return 0;
+            catch (Exception e)
+            {
+                Logger.Instance.logMessage(Logger.ERROR, e.Message);
+                exitCode = -1;
+            }
+            return exitCode;
         }
 
         public int importConfiguration()
