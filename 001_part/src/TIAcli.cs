@@ -88,12 +88,12 @@ public class TIAcli
             if (command == "listdevices")
             {
                 tiaCommand.listDevices(getAbsolutePath(parsedParams.getParam("--project")));
-                TIAStatus.setStatusAndInfo(0, "");
+                TIAStatus.setStatusAndInfo(TIAStatus.success, "");
             }
             else if (command == "listtags")
             {
                 tiaCommand.listTags(getAbsolutePath(parsedParams.getParam("--project")), parsedParams.getParam("--station"));
-                TIAStatus.setStatusAndInfo(0, "");
+                TIAStatus.setStatusAndInfo(TIAStatus.success, "");
             }
             else if (command == "compilesoftware")
             {
@@ -104,12 +104,12 @@ public class TIAcli
                     parsedParams.getParam("--filter"));
                 if (numberOfCompileErrors == 0)
                 {
-                    TIAStatus.setStatusAndInfo(0, "");
+                    TIAStatus.setStatusAndInfo(TIAStatus.success, "");
                 }
                 else
                 {
 
-                    TIAStatus.setStatusAndInfo(1, "compileSoftware failed: " + numberOfCompileErrors + " errors.");
+                    TIAStatus.setStatusAndInfo(TIAStatus.failure, "compileSoftware failed: " + numberOfCompileErrors + " errors.");
                 }
             }
             else if (command == "compilehardware")
@@ -120,11 +120,11 @@ public class TIAcli
                     parsedParams.paramSet("--details"));
                 if (0 == numberOfCompileErrors)
                 {
-                    TIAStatus.setStatusAndInfo(0, "");
+                    TIAStatus.setStatusAndInfo(TIAStatus.success, "");
                 }
                 else
                 {
-                    TIAStatus.setStatusAndInfo(1, "Compilation of hardware failed: " + numberOfCompileErrors + " errors.");
+                    TIAStatus.setStatusAndInfo(TIAStatus.failure, "Compilation of hardware failed: " + numberOfCompileErrors + " errors.");
                 }
             }
             else if (command == "exportblocks")
@@ -137,12 +137,12 @@ public class TIAcli
                     parsedParams.paramSet("--overwrite"),
                     parsedParams.getParam("--filter")
                 );
-                TIAStatus.setStatusAndInfo(0, "");
+                TIAStatus.setStatusAndInfo(TIAStatus.success, "");
             }
             else if (command == "listsubnets")
             {
                 tiaCommand.listSubnets(getAbsolutePath(parsedParams.getParam("--project")));
-                TIAStatus.setStatusAndInfo(0, "");
+                TIAStatus.setStatusAndInfo(TIAStatus.success, "");
             }
             else if (command == "importblocks")
             {
@@ -152,7 +152,7 @@ public class TIAcli
                     parsedParams.getParam("--filter"),
                     parsedParams.paramSet("--overwrite")
                 );
-                TIAStatus.setStatusAndInfo(0, "");
+                TIAStatus.setStatusAndInfo(TIAStatus.success, "");
             }
             else if (command == "exportscl")
             {
@@ -162,7 +162,7 @@ public class TIAcli
                     parsedParams.getParam("--filter"),
                     parsedParams.paramSet("--overwrite")
                 );
-                TIAStatus.setStatusAndInfo(0, "");
+                TIAStatus.setStatusAndInfo(TIAStatus.success, "");
             }
             else if (command == "importsources")
             {
@@ -172,7 +172,7 @@ public class TIAcli
                     parsedParams.getParam("--filter"),
                     parsedParams.paramSet("--overwrite")
                 );
-                TIAStatus.setStatusAndInfo(0, "");
+                TIAStatus.setStatusAndInfo(TIAStatus.success, "");
             }
             else if (command == "generateblocks")
             {
@@ -184,11 +184,11 @@ public class TIAcli
 
                 if (0 == numberOfErrors)
                 {
-                    TIAStatus.setStatusAndInfo(0, "");
+                    TIAStatus.setStatusAndInfo(TIAStatus.success, "");
                 }
                 else
                 {
-                    TIAStatus.setStatusAndInfo(1, "Generation of blocks failed.");
+                    TIAStatus.setStatusAndInfo(TIAStatus.failure, "Generation of blocks failed.");
                 }
             }
             else if (command == "importtags")
@@ -199,7 +199,7 @@ public class TIAcli
                     parsedParams.getParam("--filter"),
                     parsedParams.paramSet("--overwrite")
                 );
-                TIAStatus.setStatusAndInfo(0, "");
+                TIAStatus.setStatusAndInfo(TIAStatus.success, "");
             }
             else if (command == "exporttags")
             {
@@ -210,7 +210,7 @@ public class TIAcli
                     parsedParams.getParam("--filter"),
                     parsedParams.paramSet("--overwrite")
                 );
-                TIAStatus.setStatusAndInfo(0, "");
+                TIAStatus.setStatusAndInfo(TIAStatus.success, "");
             }
             else if (command == "renumberdbs")
             {
@@ -218,19 +218,19 @@ public class TIAcli
                 tiaCommand.renumerateDBs(getAbsolutePath(parsedParams.getParam("--project")),
                     parsedParams.getParam("--station"),
                     getAbsolutePath(parsedParams.getParam("--input")));
-                TIAStatus.setStatusAndInfo(0, "");
+                TIAStatus.setStatusAndInfo(TIAStatus.success, "");
             }
             else if (command == "checklibrary")
             {
                 tiaCommand.checkLibrary(getAbsolutePath(parsedParams.getParam("--project")),
                     getAbsolutePath(parsedParams.getParam("--input")));
-                TIAStatus.setStatusAndInfo(0, "");
+                TIAStatus.setStatusAndInfo(TIAStatus.success, "");
             }
 
         }
         catch (Exception e)
         {
-            TIAStatus.setStatus(1);
+            TIAStatus.setStatus(TIAStatus.failure);
             TIAStatus.setDetailedInfo(e.Message);
         }
 
