@@ -376,7 +376,6 @@ public class TIAProject
     /// <exception cref="ArgumentNullException">Project is null or name of the target is empty.</exception>
     public IDeviceItem getTarget(string name, ControllerType type)
     {
-        IDeviceItem target = null;
         if (project == null || string.IsNullOrEmpty(name))
         {
             throw new ArgumentNullException("project/controllerName in function getTarget");
@@ -393,8 +392,7 @@ public class TIAProject
                     // Check if the DeviceItem is a target of the requested type
                     if (type == ControllerType.HMI && deviceItem is HmiTarget || type == ControllerType.PLC && deviceItem is ControllerTarget)
                     {
-                        target = deviceItem;
-                        return target;
+                        return deviceItem;
                     }
                 }
             }
@@ -1688,8 +1686,7 @@ public class TIAProject
         // By now all whitespace, line breaks included, has been stripped, so entries are
         // effectively separated by ';'. For example, "A.scl; B.scl;" becomes ["A.scl", "B.scl",
         // ""], and the trailing empty entry is skipped by the caller.
-        string[] FlowList = text.Split(new char[] { ';', (char)0x0a });
-        return FlowList;
+        return text.Split(new char[] { ';', '\n' });
     }
 
     /// <summary>
@@ -1898,7 +1895,6 @@ public class TIAProject
         // Open coresponding .xml file
         string sourceCode = System.IO.File.ReadAllText(tmpFile);
         // Change block number in the file if necessary
-        var blockNumber = block.Number;
         // When the number is already the requested one, only the AutoNumber flag is changed.
         if (block.Number != number)
         {
