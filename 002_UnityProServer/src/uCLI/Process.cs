@@ -620,8 +620,7 @@ namespace uCLI
                 Logger.Instance.logMessage(Logger.ERROR, e.Message);
                 exitCode = -1;
             }
-            // Logged with the Process ANALYZE constant, which has the same text as Logger.ANALYZE.
-            printMessages(application.OutputWindow.GetContentsAsString("ANALYZE"), ANALYZE);
+            printMessages(application.OutputWindow.GetContentsAsString("ANALYZE"), Logger.ANALYZE);
             return exitCode;
         }
 
